@@ -1,0 +1,40 @@
+namespace App.DragDrop;
+
+using System.Windows.Controls;
+using System.Windows;
+
+/// <summary>
+/// Provides the ability to select a template from a value.
+/// </summary>
+internal sealed class MessageTemplateSelector : DataTemplateSelector
+{
+	/// <summary>
+	/// Gets or sets the template used for all other items.
+	/// </summary>
+	public DataTemplate DefaultTemplate
+	{
+		get => defaultTemplate;
+		set => defaultTemplate = value;
+	}
+	private DataTemplate? defaultTemplate;
+
+	/// <summary>
+	/// Gets or sets the template used for file search items.
+	/// </summary>
+	public DataTemplate CarTemplate
+	{
+		get => carTemplate;
+		set => carTemplate = value;
+	}
+	private DataTemplate? carTemplate;
+
+	/// <inheritdoc/>
+	public override DataTemplate? SelectTemplate(object item, DependencyObject container)
+	{
+		// FileSearchViewModel items get CarTemplate; null and every other item get
+		// DefaultTemplate. An unset template returns null to WPF.
+		if (item is not null && item is FileSearchViewModel)
+			return CarTemplate;
+		return DefaultTemplate;
+	}
+}

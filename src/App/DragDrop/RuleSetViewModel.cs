@@ -1,0 +1,377 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using Microsoft.Toolkit.Mvvm.Input;
+using Microsoft.Toolkit.Mvvm.Messaging;
+
+namespace App.DragDrop
+{
+    internal sealed partial class RuleSetViewModel : Microsoft.Toolkit.Mvvm.ComponentModel.ObservableObject
+    {
+        protected readonly FileDialogService fileDialogs;
+
+        protected readonly IRuleSetSerializer ruleSetSerializer;
+
+        protected readonly IRuleFactory ruleFactory;
+
+        protected readonly IMessageService messageBox;
+
+        /// <summary>
+        /// Rules starts empty and non-null. Only GetRuleModels checks for a null Rules; ClearRules,
+        /// AddRule and the move and remove commands assume it is set.
+        /// </summary>
+        private ObservableCollection<IRenameItem> rules = new ObservableCollection<IRenameItem>();
+
+        private ObservableCollection<NamedProviderBase> ruleChoices;
+
+        private ICommand newRuleCommand;
+
+        private ICommand importRuleSetCommand;
+
+        private ICommand exportRuleSetCommand;
+
+        private ICommand removeAllRulesCommand;
+
+        private ICommand moveSelectedDownCommand;
+
+        private ICommand moveSelectedToBottomCommand;
+
+        private ICommand moveSelectedToTopCommand;
+
+        private ICommand moveSelectedUpCommand;
+
+        private ICommand removeRuleCommand;
+
+        /// <summary>
+        /// Every dependency is required: a null one throws ArgumentNullException here, not later on
+        /// the first command. RuleChoices is filled in a fixed order, which is the order it keeps.
+        /// </summary>
+        public RuleSetViewModel(FileDialogService fileDialogs, IMessageService messageBox, IRuleSetSerializer ruleSetSerializer, IRuleFactory ruleFactory)
+        {
+            this.fileDialogs = fileDialogs ?? throw new ArgumentNullException();
+            this.ruleSetSerializer = ruleSetSerializer ?? throw new ArgumentNullException();
+            this.ruleFactory = ruleFactory ?? throw new ArgumentNullException();
+            this.messageBox = messageBox ?? throw new ArgumentNullException();
+            RuleChoices = new ObservableCollection<NamedProviderBase>();
+            RuleChoices.Add(new RuleChoiceOne());
+            RuleChoices.Add(new RuleChoiceTwo());
+            RuleChoices.Add(new RuleChoiceThree());
+            RuleChoices.Add(new RuleChoiceFour());
+            RuleChoices.Add(new NamedProvider());
+            RuleChoices.Add(new RuleChoiceSix());
+            RuleChoices.Add(new RuleChoiceSeven());
+            RuleChoices.Add(new RuleChoiceEight());
+        }
+
+        public ObservableCollection<NamedProviderBase> RuleChoices
+        {
+            get
+            {
+                return ruleChoices;
+            }
+            set
+            {
+                // SetProperty raises PropertyChanged only when the value actually changes, using
+                // the name passed as the property name.
+                SetProperty(ref ruleChoices, value, StringDecoder.dpj(-1537756454));
+            }
+        }
+
+        public ICommand NewRuleCommand
+        {
+            get
+            {
+                // Each command is created on first read and then cached, so every binding shares
+                // one instance.
+                return newRuleCommand ?? (newRuleCommand = new RelayCommand<NamedProviderBase>(AddNewRule));
+            }
+        }
+
+        public ICommand ImportRuleSetCommand
+        {
+            get
+            {
+                return importRuleSetCommand ?? (importRuleSetCommand = new AsyncRelayCommand(ImportRuleSetAsync));
+            }
+        }
+
+        public ICommand ExportRuleSetCommand
+        {
+            get
+            {
+                return exportRuleSetCommand ?? (exportRuleSetCommand = new AsyncRelayCommand(ExportRuleSetAsync));
+            }
+        }
+
+        public ICommand RemoveAllRulesCommand
+        {
+            get
+            {
+                return removeAllRulesCommand ?? (removeAllRulesCommand = new RelayCommand(RemoveAllRules));
+            }
+        }
+
+        public ObservableCollection<IRenameItem> Rules
+        {
+            get
+            {
+                return rules;
+            }
+            set
+            {
+                SetProperty(ref rules, value, StringDecoder.dpj(-1537756428));
+            }
+        }
+
+        public List<SourceItem> GetRuleModels()
+        {
+            var c = Rules;
+            // Returns an empty list, never null, when Rules is null. The result is a new list, so
+            // changing it does not touch Rules.
+            return c?.Select<IRenameItem, SourceItem>(DelegateCache.Instance.qbc).ToList() ?? new List<SourceItem>();
+        }
+
+        public void ClearRules()
+        {
+            Rules.Clear();
+        }
+
+        public ICommand MoveSelectedDownCommand
+        {
+            get
+            {
+                return moveSelectedDownCommand ?? (moveSelectedDownCommand = new RelayCommand<IRenameItem>(MoveDown));
+            }
+        }
+
+        public ICommand MoveSelectedToBottomCommand
+        {
+            get
+            {
+                return moveSelectedToBottomCommand ?? (moveSelectedToBottomCommand = new RelayCommand<IRenameItem>(MoveToBottom));
+            }
+        }
+
+        public ICommand MoveSelectedToTopCommand
+        {
+            get
+            {
+                return moveSelectedToTopCommand ?? (moveSelectedToTopCommand = new RelayCommand<IRenameItem>(MoveToTop));
+            }
+        }
+
+        public ICommand MoveSelectedUpCommand
+        {
+            get
+            {
+                return moveSelectedUpCommand ?? (moveSelectedUpCommand = new RelayCommand<IRenameItem>(MoveUp));
+            }
+        }
+
+        public ICommand RemoveRuleCommand
+        {
+            get
+            {
+                return removeRuleCommand ?? (removeRuleCommand = new RelayCommand<IRenameItem>(RemoveRule));
+            }
+        }
+
+        private void AddNewRule(NamedProviderBase b)
+        {
+            // A null result from the factory adds nothing. A new rule is added already expanded.
+            var d = ruleFactory.__n632b207e9990ccfe9998611a(b);
+            if (d != null)
+            {
+                d.IsExpanded = true;
+                Rules.Add(d);
+            }
+        }
+
+        private async Task ImportRuleSetAsync()
+        {
+            var b = fileDialogs.__n55f8db93b1cfdef502bcdb53(null, null, null, new List<FileFilter>
+            {
+                new FileFilter(StringDecoder.dpj(-1537756362), new string[1]
+                {
+                    StringDecoder.dpj(-1537756377)
+                }), new FileFilter(StringDecoder.dpj(-1537764742), new string[1]
+                {
+                    StringDecoder.dpj(-1537765085)
+                })
+            }, null, false);
+            // Only a single selected path goes on. A null, empty or multiple selection ends the
+            // import with Rules unchanged.
+            if (b?.Count != 1)
+            {
+                return;
+            }
+            List<SourceItem> list;
+            // The reader is disposed before any rule is built. Errors opening or reading the file
+            // are not caught here, and Rules stays unchanged.
+            using (var sR = File.OpenText(b[0]))
+            {
+                list = await ruleSetSerializer.__n55e39c2382a0d49ae6a1f4ca(sR);
+            }
+            // Rules are built into a separate list and appended only at the end. Existing rules
+            // are kept, and imported ones go after them.
+            List<IRenameItem> list2 = new List<IRenameItem>();
+            if (list?.Count > 0)
+            {
+                // If building a rule throws, a warning is shown and the rules built before it are
+                // still added. The remaining items are dropped.
+                try
+                {
+                    foreach (var item in list)
+                    {
+                        // Items for which the factory returns null are skipped without notice.
+                        var b2 = ruleFactory.__n632b207e9990ccfe9998611a(item.__n492ec0a1e84ccf9595d20833());
+                        if (b2 != null)
+                        {
+                            b2.__n221866edf480e23538a86f32(item);
+                            list2.Add(b2);
+                        }
+                    }
+                }
+                catch (Exception exception)
+                {
+                    // A failure while showing the warning is swallowed, so the import still adds
+                    // the rules built so far.
+                    try
+                    {
+                        messageBox.__n1d02968bb930cd85dfeff67e(StringDecoder.dpj(-1537756532) + Environment.NewLine + exception.Message, StringDecoder.dpj(-1537756510), DialogIcon.Warning, null, ResourceKeys.SecondaryKey);
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
+                // Nothing is added when the file held no items or the serializer returned null.
+                list2.ForEach(AddRule);
+            }
+        }
+
+        private void AddRule(IRenameItem b)
+        {
+            Rules.Add(b);
+        }
+
+        /// <summary>
+        /// Any failure in the dialog, serializing or writing is shown as a warning instead of
+        /// escaping the command.
+        /// </summary>
+        private async Task ExportRuleSetAsync()
+        {
+            try
+            {
+                var b = fileDialogs.__n55f8db93b1cfdef502bcdb53(null, null, null, new List<FileFilter>
+                {
+                    new FileFilter(StringDecoder.dpj(-1537756362), new string[1]
+                    {
+                        StringDecoder.dpj(-1537756377)
+                    }), new FileFilter(StringDecoder.dpj(-1537764742), new string[1]
+                    {
+                        StringDecoder.dpj(-1537765085)
+                    })
+                }, null, null);
+                // A null path ends the export with nothing written and no notification sent.
+                if (b != null)
+                {
+                    var c = new StringBuilder();
+                    // Serializing to memory first means the file is written only after
+                    // serialization succeeded. A serializer failure leaves any existing file
+                    // untouched.
+                    using (var writer = new StringWriter(c))
+                    {
+                        await ruleSetSerializer.__n55e39c2382a0d49ae6a1f4ca(GetRuleModels(), writer);
+                    }
+                    await File.WriteAllTextAsync(b, c.ToString());
+                    // The notification goes out only after the file was written. The
+                    // weak-reference messenger does not keep its recipients alive.
+                    var message = new NotificationMessage
+                    {
+                        Text = StringDecoder.dpj(-1537756376)
+                    };
+                    message.ctv(StringDecoder.dpj(-1537764789));
+                    message.ctv(DelegateCache.Instance.qbc);
+                    WeakReferenceMessenger.Default.Send(message);
+                }
+            }
+            catch (Exception exception)
+            {
+                try
+                {
+                    messageBox.__n1d02968bb930cd85dfeff67e(StringDecoder.dpj(-1537756298) + Environment.NewLine + exception.Message, StringDecoder.dpj(-1537756524), DialogIcon.Warning, null, ResourceKeys.SecondaryKey);
+                }
+                catch (Exception)
+                {
+                }
+            }
+        }
+
+        private void RemoveAllRules()
+        {
+            ClearRules();
+        }
+
+        private void MoveDown(IRenameItem a)
+        {
+            // A null item is ignored. Each move builds a fresh mover, so nothing carries over
+            // between moves.
+            if (a != null)
+            {
+                var mover = new PositionalMover<ObservableCollection<IRenameItem>, IRenameItem>(new CollectionMoveStrategy<ObservableCollection<IRenameItem>, IRenameItem>());
+                mover.DemoteItem(Rules, a);
+            }
+        }
+
+        private void MoveToBottom(IRenameItem a)
+        {
+            if (a != null)
+            {
+                var mover = new PositionalMover<ObservableCollection<IRenameItem>, IRenameItem>(new CollectionMoveStrategy<ObservableCollection<IRenameItem>, IRenameItem>());
+                mover.PullItem(Rules, a);
+            }
+        }
+
+        private void MoveToTop(IRenameItem a)
+        {
+            if (a != null)
+            {
+                var mover = new PositionalMover<ObservableCollection<IRenameItem>, IRenameItem>(new CollectionMoveStrategy<ObservableCollection<IRenameItem>, IRenameItem>());
+                mover.PromoteItem(Rules, a);
+            }
+        }
+
+        private void MoveUp(IRenameItem a)
+        {
+            if (a != null)
+            {
+                var mover = new PositionalMover<ObservableCollection<IRenameItem>, IRenameItem>(new CollectionMoveStrategy<ObservableCollection<IRenameItem>, IRenameItem>());
+                mover.ShiftItem(Rules, a);
+            }
+        }
+
+        private void RemoveRule(IRenameItem a)
+        {
+            // A null item, or one not in Rules, leaves the collection unchanged.
+            if (a != null && Rules.Contains(a))
+            {
+                Rules.Remove(a);
+            }
+        }
+
+        [Serializable]
+        private sealed partial class DelegateCache
+        {
+            /// <summary>
+            /// One shared instance. Its qbc member is used both to map rules for export and on the
+            /// export notification.
+            /// </summary>
+            public static readonly DelegateCache Instance = new DelegateCache();
+        }
+    }
+}
