@@ -7,7 +7,7 @@ internal sealed class EnabledPolicy : SourceItem, IPolicy
     private PolicyEntry _firstEntry;
     private PolicyEntry _secondEntry;
     private PolicyContext _context;
-    private readonly NamedProviderBase _provider = new DefaultNamedProvider();
+    private readonly NamedProviderBase _provider = new NamedProvider();
 
     public EnabledPolicy()
     {
@@ -21,4 +21,31 @@ internal sealed class EnabledPolicy : SourceItem, IPolicy
         get => _isEnabled;
         set => _isEnabled = value;
     }
+
+    public PathPart Parts
+    {
+        get => _pathPart;
+        set => _pathPart = value;
+    }
+
+    public PolicyEntry Start
+    {
+        get => _firstEntry;
+        set => _firstEntry = value;
+    }
+
+    public PolicyEntry Stop
+    {
+        get => _secondEntry;
+        set => _secondEntry = value;
+    }
+
+    public PolicyContext Context
+    {
+        get => _context;
+        set => _context = value;
+    }
+
+    [System.Text.Json.Serialization.JsonIgnore]
+    public NamedProviderBase Provider => _provider;
 }

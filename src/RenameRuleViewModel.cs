@@ -4,8 +4,8 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;
 using App.DragDrop;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
 using PeldaviaNG.Shared.Core;
 
 internal sealed partial class RenameRuleViewModel : ObservableObject, IRenameItem, INotifyPropertyChanged

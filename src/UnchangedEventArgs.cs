@@ -18,4 +18,12 @@ internal sealed class UnchangedEventArgs : EventArgs
         get => _newName;
         init => _newName = value;
     }
+
+    public string? OldName
+    {
+        get => _originalName;
+        init => _originalName = value;
+    }
+
+    public bool IsCopy { get; init; }
 }

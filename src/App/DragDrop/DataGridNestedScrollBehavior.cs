@@ -6,19 +6,19 @@ namespace App.DragDrop {
     /// <summary> Class for behaviours regarding the scroll functionality. </summary>
     internal sealed class DataGridNestedScrollBehavior {
         /// <summary> Behaviour for scroll cascade. </summary>
-        public static readonly DependencyProperty ParentDataGridProperty = DependencyProperty.RegisterAttached(StringDecoder.dpj(-1537764673), typeof(DataGrid), typeof(DataGridNestedScrollBehavior), new FrameworkPropertyMetadata(null, OnParentDataGridChanged));
+        public static readonly DependencyProperty ParentDataGridProperty = DependencyProperty.RegisterAttached(StringDecoder.Decode(-1537764673), typeof(DataGrid), typeof(DataGridNestedScrollBehavior), new FrameworkPropertyMetadata(null, OnParentDataGridChanged));
 
         /// <summary> Getter function for the parent data grid property. </summary>
         /// <param name="element"> The object to get the property off. </param>
-        public static bool GetParentDataGrid(DependencyObject element) {
+        public static DataGrid GetParentDataGrid(DependencyObject element) {
             // Cast and return the value of the parent data grid property off the object specified.
-            return (bool)element.GetValue(ParentDataGridProperty);
+            return (DataGrid)element.GetValue(ParentDataGridProperty);
         }
 
         /// <summary> Setter function for the parent data grid property. </summary>
         /// <param name="element"> The object to assign the property to. </param>
         /// <param name="value"> Value to set the property to. </param>
-        public static void SetParentDataGrid(DependencyObject element, bool value) {
+        public static void SetParentDataGrid(DependencyObject element, DataGrid value) {
             // Call the set value function with the data to set.
             element.SetValue(ParentDataGridProperty, value);
         }
@@ -32,7 +32,7 @@ namespace App.DragDrop {
             // Check if the object is no data grid.
             if (dataGrid == null) {
                 // Throw an invalid argument exception.
-                throw new System.ArgumentException(StringDecoder.dpj(-1537764694), StringDecoder.dpj(-1537764843));
+                throw new System.ArgumentException(StringDecoder.Decode(-1537764694), StringDecoder.Decode(-1537764843));
             }
             // Set the new value of the object.
             DataGrid parentDataGrid = args.NewValue as DataGrid;

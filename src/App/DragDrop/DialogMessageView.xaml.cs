@@ -1,7 +1,7 @@
 namespace App.DragDrop;
 
 using MaterialDesignThemes.Wpf;
-using Microsoft.Toolkit.Mvvm.Messaging;
+using CommunityToolkit.Mvvm.Messaging;
 using System;
 using System.Windows.Controls;
 

@@ -5,10 +5,10 @@ namespace App.DragDrop {
     /// <summary> Class for behaviours regarding the drag and drop functionality. </summary>
     internal sealed class DragDropBehavior {
         /// <summary> Behaviour for drag and drop with commands. </summary>
-        public static readonly DependencyProperty DragDropCommandProperty = DependencyProperty.RegisterAttached(StringDecoder.dpj(-1537764834), typeof(ICommand), typeof(DragDropBehavior), new PropertyMetadata(null, OnDragDropChanged));
+        public static readonly DependencyProperty DragDropCommandProperty = DependencyProperty.RegisterAttached(StringDecoder.Decode(-1537764834), typeof(ICommand), typeof(DragDropBehavior), new PropertyMetadata(null, OnDragDropChanged));
 
         /// <summary> Behaviour for enabling or disabling drag and drop. </summary>
-        public static readonly DependencyProperty IsDragDropEnabledProperty = DependencyProperty.RegisterAttached(StringDecoder.dpj(-1537764849), typeof(bool), typeof(DragDropBehavior), new PropertyMetadata(true, OnIsDragDropEnabledChanged));
+        public static readonly DependencyProperty IsDragDropEnabledProperty = DependencyProperty.RegisterAttached(StringDecoder.Decode(-1537764849), typeof(bool), typeof(DragDropBehavior), new PropertyMetadata(true, OnIsDragDropEnabledChanged));
 
         /// <summary> Getter function for the drag drop property. </summary>
         /// <param name="element"> The object to get the property off. </param>

@@ -1,7 +1,7 @@
 #nullable disable
-using Microsoft.Toolkit.Mvvm.ComponentModel;
-using Microsoft.Toolkit.Mvvm.Input;
-using Microsoft.Toolkit.Mvvm.Messaging;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Messaging;
 using System;
 using System.Text;
 using System.Threading.Tasks;
@@ -809,7 +809,7 @@ namespace App.DragDrop
         }
 
         // Items
-        protected List<TreeNodeBase> FindItemsByPath(string path)
+        public List<TreeNodeBase> FindItemsByPath(string path)
         {
 
             // A path can match several items, for example the same file added twice or also found
@@ -822,7 +822,7 @@ namespace App.DragDrop
                 if (item is FileItem fileItem)
                 {
                     // Case sensitivity follows PathOptions and is read again for every comparison.
-                    if (string.Equals(path, fileItem.FullPath, this.PathOptions.IsCaseSensitive() ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase))
+                    if (string.Equals(path, fileItem.FullPath, this.PathOptions.IsCaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase))
                     {
                         result.Add(fileItem);
                     }
@@ -831,7 +831,7 @@ namespace App.DragDrop
                 {
                     foreach (FileItem childItem in directoryItem.Items)
                     {
-                        if (string.Equals(path, childItem.FullPath, this.PathOptions.IsCaseSensitive() ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase))
+                        if (string.Equals(path, childItem.FullPath, this.PathOptions.IsCaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase))
                         {
                             result.Add(childItem);
                         }

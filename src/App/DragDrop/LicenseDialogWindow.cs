@@ -7,7 +7,7 @@ using System.Windows;
 using System.Windows.Markup;
 using MahApps.Metro.Controls;
 using MaterialDesignThemes.Wpf;
-using Microsoft.Toolkit.Mvvm.Messaging;
+using CommunityToolkit.Mvvm.Messaging;
 
 namespace App.DragDrop;
 
@@ -46,19 +46,19 @@ public sealed partial class LicenseDialogWindow : MetroWindow, IComponentConnect
 		{
 			DialogContext context = new DialogContext();
 			context.Message = message;
-			if (context.Message?.GetContent() == null || !string.Equals(context.Message?.GetIdentifier() as string, ResourceKeys.PrimaryKey, StringComparison.Ordinal))
+			if (context.Message?.Content == null || !string.Equals(context.Message?.Identifier as string, ResourceKeys.PrimaryKey, StringComparison.Ordinal))
 			{
 				return;
 			}
 			try
 			{
 				ShowDialogMessage pending = context.Message;
-				object result = await DialogHost.Show(context.Message.GetContent(), context.Message.GetIdentifier(), new DialogOpenedEventHandler(context.OnDialogOpened), new DialogClosingEventHandler(context.OnDialogClosing));
-				pending.SetResult(result);
+				object result = await DialogHost.Show(context.Message.Content, context.Message.Identifier, new DialogOpenedEventHandler(context.OnDialogOpened), new DialogClosingEventHandler(context.OnDialogClosing));
+				pending.Result = result;
 			}
 			catch (Exception)
 			{
-				context.Message.SetResult(null);
+				context.Message.Result = null;
 			}
 		});
 		WeakReferenceMessenger.Default.Register<LicenseDialogWindow, DialogClosedMessage>(this, OnDialogClosed);

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
 
 namespace App.DragDrop
 {
@@ -46,7 +46,7 @@ namespace App.DragDrop
             }
             set
             {
-                SetProperty(ref isSourceText, value, StringDecoder.dpj(-1537757124));
+                SetProperty(ref isSourceText, value, StringDecoder.Decode(-1537757124));
             }
         }
 
@@ -59,7 +59,7 @@ namespace App.DragDrop
             set
             {
                 // Bindings are notified only when the value differs from the stored one.
-                SetProperty(ref licenseFileText, value, StringDecoder.dpj(-1537757143));
+                SetProperty(ref licenseFileText, value, StringDecoder.Decode(-1537757143));
             }
         }
 
@@ -71,7 +71,7 @@ namespace App.DragDrop
             }
             set
             {
-                SetProperty(ref isSourceFile, value, StringDecoder.dpj(-1537757113));
+                SetProperty(ref isSourceFile, value, StringDecoder.Decode(-1537757113));
             }
         }
 
@@ -83,7 +83,7 @@ namespace App.DragDrop
             }
             set
             {
-                SetProperty(ref licenseFilePath, value, StringDecoder.dpj(-1537757072));
+                SetProperty(ref licenseFilePath, value, StringDecoder.Decode(-1537757072));
             }
         }
 
@@ -97,10 +97,10 @@ namespace App.DragDrop
         {
             var filters = new List<FileFilter>()
             {
-                new FileFilter(StringDecoder.dpj(-1537757074), new[] { StringDecoder.dpj(-1537756261) }),
-                new FileFilter(StringDecoder.dpj(-1537764742), new[] { StringDecoder.dpj(-1537766147) })
+                new FileFilter(StringDecoder.Decode(-1537757074), new[] { StringDecoder.Decode(-1537756261) }),
+                new FileFilter(StringDecoder.Decode(-1537764742), new[] { StringDecoder.Decode(-1537766147) })
             };
-            var result = fileDialogs.__n55f8db93b1cfdef502bcdb53(null, null, null, filters, 0, false);
+            var result = fileDialogs.OpenFiles(null, null, null, filters, 0, false);
             // A null or empty result leaves LicenseFilePath unchanged.
             if (result != null && result.Count > 0)
             {
@@ -116,7 +116,7 @@ namespace App.DragDrop
             // Any failure opening the link is swallowed, so the command never throws into the UI.
             try
             {
-                linkLauncher.__ne15e88977b7ec7e95134c5f4(StringDecoder.dpj(-1537761377));
+                linkLauncher.OpenLink(StringDecoder.Decode(-1537761377));
             }
             catch (Exception) { }
         }
@@ -129,7 +129,7 @@ namespace App.DragDrop
             // As with the company link, a failure here is swallowed and nothing is shown.
             try
             {
-                linkLauncher.__ne15e88977b7ec7e95134c5f4(StringDecoder.dpj(-1537756273));
+                linkLauncher.OpenLink(StringDecoder.Decode(-1537756273));
             }
             catch (Exception) { }
         }

@@ -6,12 +6,12 @@ namespace App.DragDrop {
         /// The value comes from an encoded lookup and is computed once, when the class is first
         /// used.
         /// </summary>
-        public static String PrimaryKey = StringDecoder.dpj(-1537764825);
+        public static String PrimaryKey = StringDecoder.Decode(-1537764825);
         /// <summary>
         /// This is decoded by the same lookup as PrimaryKey, but from a different number, so the
         /// two keys are distinct values.
         /// </summary>
-        public static String SecondaryKey = StringDecoder.dpj(-1537764769);
+        public static String SecondaryKey = StringDecoder.Decode(-1537764769);
     }
 
 }

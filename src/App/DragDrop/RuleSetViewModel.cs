@@ -6,12 +6,12 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Microsoft.Toolkit.Mvvm.Input;
-using Microsoft.Toolkit.Mvvm.Messaging;
+using CommunityToolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Messaging;
 
 namespace App.DragDrop
 {
-    internal sealed partial class RuleSetViewModel : Microsoft.Toolkit.Mvvm.ComponentModel.ObservableObject
+    internal sealed partial class RuleSetViewModel : CommunityToolkit.Mvvm.ComponentModel.ObservableObject
     {
         protected readonly FileDialogService fileDialogs;
 
@@ -58,14 +58,7 @@ namespace App.DragDrop
             this.ruleFactory = ruleFactory ?? throw new ArgumentNullException();
             this.messageBox = messageBox ?? throw new ArgumentNullException();
             RuleChoices = new ObservableCollection<NamedProviderBase>();
-            RuleChoices.Add(new RuleChoiceOne());
-            RuleChoices.Add(new RuleChoiceTwo());
-            RuleChoices.Add(new RuleChoiceThree());
-            RuleChoices.Add(new RuleChoiceFour());
             RuleChoices.Add(new NamedProvider());
-            RuleChoices.Add(new RuleChoiceSix());
-            RuleChoices.Add(new RuleChoiceSeven());
-            RuleChoices.Add(new RuleChoiceEight());
         }
 
         public ObservableCollection<NamedProviderBase> RuleChoices
@@ -78,7 +71,7 @@ namespace App.DragDrop
             {
                 // SetProperty raises PropertyChanged only when the value actually changes, using
                 // the name passed as the property name.
-                SetProperty(ref ruleChoices, value, StringDecoder.dpj(-1537756454));
+                SetProperty(ref ruleChoices, value, StringDecoder.Decode(-1537756454));
             }
         }
 
@@ -124,7 +117,7 @@ namespace App.DragDrop
             }
             set
             {
-                SetProperty(ref rules, value, StringDecoder.dpj(-1537756428));
+                SetProperty(ref rules, value, StringDecoder.Decode(-1537756428));
             }
         }
 
@@ -133,7 +126,7 @@ namespace App.DragDrop
             var c = Rules;
             // Returns an empty list, never null, when Rules is null. The result is a new list, so
             // changing it does not touch Rules.
-            return c?.Select<IRenameItem, SourceItem>(DelegateCache.Instance.qbc).ToList() ?? new List<SourceItem>();
+            return c?.Select<IRenameItem, SourceItem>(rule => rule.ToModel()).ToList() ?? new List<SourceItem>();
         }
 
         public void ClearRules()
@@ -184,7 +177,7 @@ namespace App.DragDrop
         private void AddNewRule(NamedProviderBase b)
         {
             // A null result from the factory adds nothing. A new rule is added already expanded.
-            var d = ruleFactory.__n632b207e9990ccfe9998611a(b);
+            var d = ruleFactory.CreateRule(b);
             if (d != null)
             {
                 d.IsExpanded = true;
@@ -194,14 +187,14 @@ namespace App.DragDrop
 
         private async Task ImportRuleSetAsync()
         {
-            var b = fileDialogs.__n55f8db93b1cfdef502bcdb53(null, null, null, new List<FileFilter>
+            var b = fileDialogs.OpenFiles(null, null, null, new List<FileFilter>
             {
-                new FileFilter(StringDecoder.dpj(-1537756362), new string[1]
+                new FileFilter(StringDecoder.Decode(-1537756362), new string[1]
                 {
-                    StringDecoder.dpj(-1537756377)
-                }), new FileFilter(StringDecoder.dpj(-1537764742), new string[1]
+                    StringDecoder.Decode(-1537756377)
+                }), new FileFilter(StringDecoder.Decode(-1537764742), new string[1]
                 {
-                    StringDecoder.dpj(-1537765085)
+                    StringDecoder.Decode(-1537765085)
                 })
             }, null, false);
             // Only a single selected path goes on. A null, empty or multiple selection ends the
@@ -215,7 +208,7 @@ namespace App.DragDrop
             // are not caught here, and Rules stays unchanged.
             using (var sR = File.OpenText(b[0]))
             {
-                list = await ruleSetSerializer.__n55e39c2382a0d49ae6a1f4ca(sR);
+                list = await ruleSetSerializer.LoadAsync(sR);
             }
             // Rules are built into a separate list and appended only at the end. Existing rules
             // are kept, and imported ones go after them.
@@ -229,10 +222,10 @@ namespace App.DragDrop
                     foreach (var item in list)
                     {
                         // Items for which the factory returns null are skipped without notice.
-                        var b2 = ruleFactory.__n632b207e9990ccfe9998611a(item.__n492ec0a1e84ccf9595d20833());
+                        var b2 = ruleFactory.CreateRule(item.Provider);
                         if (b2 != null)
                         {
-                            b2.__n221866edf480e23538a86f32(item);
+                            b2.LoadModel(item);
                             list2.Add(b2);
                         }
                     }
@@ -243,7 +236,7 @@ namespace App.DragDrop
                     // the rules built so far.
                     try
                     {
-                        messageBox.__n1d02968bb930cd85dfeff67e(StringDecoder.dpj(-1537756532) + Environment.NewLine + exception.Message, StringDecoder.dpj(-1537756510), DialogIcon.Warning, null, ResourceKeys.SecondaryKey);
+                        messageBox.ShowMessage(StringDecoder.Decode(-1537756532) + Environment.NewLine + exception.Message, StringDecoder.Decode(-1537756510), DialogIcon.Warning, null, ResourceKeys.SecondaryKey);
                     }
                     catch (Exception)
                     {
@@ -267,14 +260,14 @@ namespace App.DragDrop
         {
             try
             {
-                var b = fileDialogs.__n55f8db93b1cfdef502bcdb53(null, null, null, new List<FileFilter>
+                var b = fileDialogs.SaveFile(null, null, null, new List<FileFilter>
                 {
-                    new FileFilter(StringDecoder.dpj(-1537756362), new string[1]
+                    new FileFilter(StringDecoder.Decode(-1537756362), new string[1]
                     {
-                        StringDecoder.dpj(-1537756377)
-                    }), new FileFilter(StringDecoder.dpj(-1537764742), new string[1]
+                        StringDecoder.Decode(-1537756377)
+                    }), new FileFilter(StringDecoder.Decode(-1537764742), new string[1]
                     {
-                        StringDecoder.dpj(-1537765085)
+                        StringDecoder.Decode(-1537765085)
                     })
                 }, null, null);
                 // A null path ends the export with nothing written and no notification sent.
@@ -286,17 +279,17 @@ namespace App.DragDrop
                     // untouched.
                     using (var writer = new StringWriter(c))
                     {
-                        await ruleSetSerializer.__n55e39c2382a0d49ae6a1f4ca(GetRuleModels(), writer);
+                        await ruleSetSerializer.SaveAsync(GetRuleModels(), writer);
                     }
                     await File.WriteAllTextAsync(b, c.ToString());
                     // The notification goes out only after the file was written. The
                     // weak-reference messenger does not keep its recipients alive.
                     var message = new NotificationMessage
                     {
-                        Text = StringDecoder.dpj(-1537756376)
+                        Text = StringDecoder.Decode(-1537756376)
                     };
-                    message.ctv(StringDecoder.dpj(-1537764789));
-                    message.ctv(DelegateCache.Instance.qbc);
+                    message.Configure(StringDecoder.Decode(-1537764789));
+                    message.Configure(() => { });
                     WeakReferenceMessenger.Default.Send(message);
                 }
             }
@@ -304,7 +297,7 @@ namespace App.DragDrop
             {
                 try
                 {
-                    messageBox.__n1d02968bb930cd85dfeff67e(StringDecoder.dpj(-1537756298) + Environment.NewLine + exception.Message, StringDecoder.dpj(-1537756524), DialogIcon.Warning, null, ResourceKeys.SecondaryKey);
+                    messageBox.ShowMessage(StringDecoder.Decode(-1537756298) + Environment.NewLine + exception.Message, StringDecoder.Decode(-1537756524), DialogIcon.Warning, null, ResourceKeys.SecondaryKey);
                 }
                 catch (Exception)
                 {
@@ -368,8 +361,7 @@ namespace App.DragDrop
         private sealed partial class DelegateCache
         {
             /// <summary>
-            /// One shared instance. Its qbc member is used both to map rules for export and on the
-            /// export notification.
+            /// One shared instance.
             /// </summary>
             public static readonly DelegateCache Instance = new DelegateCache();
         }

@@ -1,4 +1,7 @@
+using System;
+using System.IO;
 using DryIoc;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace App.DragDrop
 {
@@ -9,6 +12,39 @@ namespace App.DragDrop
     internal sealed class ServiceLocator
     {
         private IContainer container;
+
+        /// <summary>
+        /// Builds the container with the program's services and view models, and sets it.
+        /// </summary>
+        public ServiceLocator()
+        {
+            ServiceCollection services = new ServiceCollection();
+            services.AddSingleton(new SettingsStore(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "FileRenamer", "settings.json")));
+            services.AddSingleton<FileDialogService>();
+            services.AddSingleton<ClipboardService>();
+            services.AddSingleton<ShellMenuService>();
+            services.AddSingleton<IMessageService, MessageService>();
+            services.AddSingleton<IExternalLinkService, ExternalLinkService>();
+            services.AddSingleton<IFileEnumerator, FileSetSerializer>();
+            services.AddSingleton<IRuleSetSerializer, RuleSetSerializer>();
+            services.AddSingleton<IRuleFactory, RuleFactory>();
+            services.AddSingleton<RenameOptions>();
+            services.AddSingleton<NameResolver>();
+            services.AddSingleton<FileRenamer>();
+            services.AddTransient<FileItem>();
+            services.AddTransient<FileSearchViewModel>();
+            services.AddSingleton<Func<FileItem>>(provider => provider.GetRequiredService<FileItem>);
+            services.AddSingleton<Func<FileSearchViewModel>>(provider => provider.GetRequiredService<FileSearchViewModel>);
+            services.AddSingleton<FileSetViewModel>();
+            services.AddSingleton<RuleSetViewModel>();
+            services.AddSingleton<LogPaneViewModel>();
+            services.AddSingleton<ISettingsService, SettingsService>();
+            services.AddSingleton<AppConfig>();
+            services.AddSingleton<LicenseViewModel>();
+            services.AddSingleton<ThemeProvider>();
+            SetContainer(new Container(services.BuildServiceProvider()));
+        }
+
         public IContainer GetContainer() {
             return container;
         }

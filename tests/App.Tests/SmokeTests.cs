@@ -1,0 +1,10 @@
+using Xunit;
+
+public class SmokeTests
+{
+    [Fact]
+    public void Runs()
+    {
+        Assert.Equal("5", StringDecoder.Decode(5));
+    }
+}
