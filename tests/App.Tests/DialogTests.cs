@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using App.DragDrop;
+using CommunityToolkit.Mvvm.Messaging;
+using Xunit;
+
+public class DialogTests
+{
+    private sealed class FailingLinks : IExternalLinkService
+    {
+        public List<string> Opened { get; } = new List<string>();
+
+        public void OpenLink(string url)
+        {
+            Opened.Add(url);
+            throw new InvalidOperationException();
+        }
+    }
+
+    [Fact]
+    public void ShowMessage_SendsADialogViewModelWithWhatWasPassed()
+    {
+        List<ShowDialogMessage> sent = new List<ShowDialogMessage>();
+        WeakReferenceMessenger.Default.Register<ShowDialogMessage>(this, (recipient, message) => sent.Add(message));
+
+        new MessageService().ShowMessage("message", "title", DialogIcon.Warning, null, ResourceKeys.SecondaryKey);
+        WeakReferenceMessenger.Default.UnregisterAll(this);
+
+        ShowDialogMessage shown = Assert.Single(sent);
+        Assert.Equal(ResourceKeys.SecondaryKey, shown.Identifier);
+        DialogViewModel dialog = Assert.IsType<DialogViewModel>(shown.Content);
+        Assert.Equal(("title", "message", DialogIcon.Warning), (dialog.Title, dialog.Message, dialog.IconKind));
+        Assert.True(Assert.Single(dialog.Buttons).OnClicked().Result);
+    }
+
+    [Fact]
+    public void DialogButton_ClosesTheDialogOnlyWhenItsHandlerAnswersTrue()
+    {
+        List<DialogClosedMessage> closed = new List<DialogClosedMessage>();
+        WeakReferenceMessenger.Default.Register<DialogClosedMessage>(this, (recipient, message) => closed.Add(message));
+        DialogViewModel dialog = new DialogViewModel();
+
+        dialog.OnButtonClickedCommand.Execute(new DialogButton { OnClicked = () => Task.FromResult(false) });
+        Assert.Empty(closed);
+        dialog.OnButtonClickedCommand.Execute(new DialogButton { OnClicked = () => Task.FromResult(true) });
+        WeakReferenceMessenger.Default.UnregisterAll(this);
+
+        Assert.Equal(ResourceKeys.PrimaryKey, Assert.Single(closed).Identifier);
+    }
+
+    [Fact]
+    public void LogPane_PutsTheNewestEntryFirstAndDropsLowLevelAndEmptyEntries()
+    {
+        LogPaneViewModel log = new LogPaneViewModel();
+
+        log.AppendLog("first", LogSeverity.Information, DateTimeOffset.Now);
+        log.AppendLog("hidden", LogSeverity.Debug, null);
+        log.AppendLog("", LogSeverity.Error, null);
+        log.AppendLog("second", LogSeverity.Error, null);
+
+        string[] lines = log.LogText.Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries);
+        Assert.Equal(2, lines.Length);
+        Assert.EndsWith("second", lines[0]);
+        Assert.EndsWith("first", lines[1]);
+    }
+
+    [Fact]
+    public void LogPane_TogglesAndClears()
+    {
+        LogPaneViewModel log = new LogPaneViewModel();
+        log.AppendLog("entry", LogSeverity.Warning, null);
+
+        log.ToggleLogPaneCommand.Execute(null);
+        Assert.True(log.IsExpanded);
+        log.ToggleLogPaneCommand.Execute(null);
+        Assert.False(log.IsExpanded);
+        log.ClearCommand.Execute(null);
+        Assert.Equal(string.Empty, log.LogText);
+    }
+
+    [Fact]
+    public void BrowseForLicenseFile_KeepsTheFirstChosenPathAndIgnoresACancel()
+    {
+        FakeFileDialogs dialogs = new FakeFileDialogs();
+        LicenseViewModel license = new LicenseViewModel(dialogs, new FailingLinks());
+
+        dialogs.Answers.Enqueue(new List<string> { "/a.lic", "/b.lic" });
+        license.BrowseForLicenseFileCommand.Execute(null);
+        dialogs.Answers.Enqueue(null);
+        license.BrowseForLicenseFileCommand.Execute(null);
+
+        Assert.Equal("/a.lic", license.LicenseFilePath);
+    }
+
+    [Fact]
+    public void LinkCommands_ReachTheLinkServiceAndSwallowItsFailure()
+    {
+        FailingLinks links = new FailingLinks();
+        LicenseViewModel license = new LicenseViewModel(new FakeFileDialogs(), links);
+
+        license.LaunchCompanyUrlCommand.Execute(null);
+        license.LaunchPurchaseUrlCommand.Execute(null);
+
+        Assert.Equal(2, links.Opened.Distinct().Count());
+    }
+}
