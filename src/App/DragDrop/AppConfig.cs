@@ -150,7 +150,6 @@ namespace App.DragDrop
             }
             finally
             {
-                cancellation.Dispose();
                 cancellation = null;
                 pauseToken.Resume();
                 IsPaused = false;
