@@ -140,9 +140,10 @@ namespace App.DragDrop
         private async Task<T> RunAsync<T>(Func<CancellationToken, Task<T>> work) where T : class
         {
             cancellation = new CancellationTokenSource();
+            CancellationToken token = cancellation.Token;
             try
             {
-                return await Task.Run(() => work(cancellation.Token));
+                return await Task.Run(() => work(token));
             }
             catch (Exception)
             {
