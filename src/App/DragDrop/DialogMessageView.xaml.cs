@@ -49,7 +49,7 @@ public sealed partial class NotificationHost : UserControl
 			{
 				try
 				{
-					message.Result = await DialogHost.Show(message.Content, message.Identifier, (openedEventHandler, eventArgs) => { }, (closingEventHandler, eventArgs) => { }).ConfigureAwait(true);
+					message.Result = await DialogHost.Show(message.Content, message.Identifier, (openedEventHandler, eventArgs) => { if (message.Content is IMessageDialog dialog) dialog.Session = eventArgs.Session; }, (closingEventHandler, eventArgs) => { }).ConfigureAwait(true);
 				}
 				catch(Exception _)
 				{

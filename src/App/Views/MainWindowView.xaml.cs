@@ -37,6 +37,11 @@ namespace App.Views
 
         private void OnFilesSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            // SelectionChanged bubbles up from the nested grids and combo boxes of the row details.
+            if (e.OriginalSource != FilesGrid)
+            {
+                return;
+            }
             ViewModel.FileSet.HandleSelectedItemsChangedCommand.Execute(selectedItemsConverter.Convert(e, typeof(IList), null, CultureInfo.CurrentCulture));
         }
 
