@@ -99,6 +99,20 @@ public class FileSetTests : IDisposable
     }
 
     [Fact]
+    public void FolderGroup_WithAnUnfinishedRegularExpression_ListsNothingUntilItIsMended()
+    {
+        folder.File("k1.txt");
+        FileSearchViewModel group = AddGroup(folder.Path);
+        group.SelectedFilterKind = PatternSyntax.RegularExpression;
+        group.FilterText = "k(";
+
+        fileSet.RefreshAllCommand.Execute(null);
+        Assert.Empty(group.Items);
+        group.FilterText = "k(1)";
+        Assert.Equal(new[] { "k1.txt" }, Names(group.Items));
+    }
+
+    [Fact]
     public void CopySelected_PutsOnePathALine()
     {
         string a = folder.File("group/a.txt"), b = folder.File("group/b.txt");

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using App.DragDrop;
 using CommunityToolkit.Mvvm.Input;
@@ -11,6 +12,24 @@ public class RuleSetTests
 {
     private sealed class UnknownProvider : NamedProviderBase
     {
+    }
+
+    /// <summary>Stands in for the UI thread's context: runs what is posted and keeps what it throws.</summary>
+    private sealed class RecordingContext : SynchronizationContext
+    {
+        public List<System.Exception> Thrown { get; } = new List<System.Exception>();
+
+        public override void Post(SendOrPostCallback callback, object? state)
+        {
+            try
+            {
+                callback(state);
+            }
+            catch (System.Exception exception)
+            {
+                Thrown.Add(exception);
+            }
+        }
     }
 
     private readonly FakeFileDialogs dialogs = new FakeFileDialogs();
@@ -123,6 +142,29 @@ public class RuleSetTests
 
         Assert.Equal(new[] { "kept", "kept" }, Texts);
         Assert.Single(messages.Shown);
+    }
+
+    [Fact]
+    public async Task Import_OfAnUnreadableFileThroughExecute_KeepsTheRulesAndPostsNoFault()
+    {
+        using TempFolder folder = new TempFolder();
+        AddRule("a");
+        dialogs.Answers.Enqueue(new List<string> { folder.File("bad.json", "[{\"oops\":") });
+        RecordingContext context = new RecordingContext();
+        SynchronizationContext? previous = SynchronizationContext.Current;
+        SynchronizationContext.SetSynchronizationContext(context);
+        try
+        {
+            ruleSet.ImportRuleSetCommand.Execute(null);
+        }
+        finally
+        {
+            SynchronizationContext.SetSynchronizationContext(previous);
+        }
+        await Assert.ThrowsAnyAsync<System.Exception>(() => ((IAsyncRelayCommand)ruleSet.ImportRuleSetCommand).ExecutionTask!);
+
+        Assert.Equal(new[] { "a" }, Texts);
+        Assert.Empty(context.Thrown);
     }
 
     [Fact]

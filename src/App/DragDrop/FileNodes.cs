@@ -189,6 +189,19 @@ namespace App.DragDrop
             }
             bool wildcards = SelectedFilterKind == PatternSyntax.Wildcards;
             string pattern = wildcards && !string.IsNullOrEmpty(FilterText) ? FilterText : "*";
+            Regex regex = null;
+            if (!wildcards && !string.IsNullOrEmpty(FilterText))
+            {
+                try
+                {
+                    regex = new Regex(FilterText);
+                }
+                catch (ArgumentException)
+                {
+                    // A filter text that is not a valid regular expression selects no entry.
+                    return;
+                }
+            }
             EnumerationOptions options = new EnumerationOptions { RecurseSubdirectories = SelectedDepthKind == TraversalScope.Descendants, IgnoreInaccessible = true };
             var entries = SelectedKind switch
             {
@@ -198,7 +211,7 @@ namespace App.DragDrop
             };
             foreach (string entry in entries.OrderBy(entry => entry, StringComparer.Ordinal))
             {
-                if (wildcards || string.IsNullOrEmpty(FilterText) || Regex.IsMatch(Path.GetFileName(entry), FilterText))
+                if (regex == null || regex.IsMatch(Path.GetFileName(entry)))
                 {
                     Items.Add(new FileItem { FullPath = entry });
                 }

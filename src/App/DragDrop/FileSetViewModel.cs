@@ -189,9 +189,9 @@ namespace App.DragDrop
 
         public ICommand CopySelectedCommand => this.copySelectedCommand ?? (this.copySelectedCommand = new RelayCommand(this.CopySelected));
 
-        public ICommand ExportFileSetCommand => this.exportFileSetCommand ?? (this.exportFileSetCommand = new AsyncRelayCommand(this.ExportFileSetAsync));
+        public ICommand ExportFileSetCommand => this.exportFileSetCommand ?? (this.exportFileSetCommand = new AsyncRelayCommand(this.ExportFileSetAsync, AsyncRelayCommandOptions.FlowExceptionsToTaskScheduler));
 
-        public ICommand ImportFileSetCommand => this.importFileSetCommand ?? (this.importFileSetCommand = new AsyncRelayCommand(this.ImportFileSetAsync));
+        public ICommand ImportFileSetCommand => this.importFileSetCommand ?? (this.importFileSetCommand = new AsyncRelayCommand(this.ImportFileSetAsync, AsyncRelayCommandOptions.FlowExceptionsToTaskScheduler));
 
         public ICommand ShellContextMenuCommand => this.shellContextMenuCommand ?? (this.shellContextMenuCommand = new RelayCommand<object>(this.OpenShellContextMenu));
 
@@ -435,7 +435,7 @@ namespace App.DragDrop
 
         public ICommand MoveSelectedUpCommand => this.moveSelectedUpCommand ?? (this.moveSelectedUpCommand = new RelayCommand(this.MoveSelectedUp));
 
-        public ICommand PasteItemsCommand => this.pasteItemsCommand ?? (this.pasteItemsCommand = new AsyncRelayCommand(this.PasteItemsAsync));
+        public ICommand PasteItemsCommand => this.pasteItemsCommand ?? (this.pasteItemsCommand = new AsyncRelayCommand(this.PasteItemsAsync, AsyncRelayCommandOptions.FlowExceptionsToTaskScheduler));
 
         // Atualiza Tudo
         public ICommand RefreshAllCommand => this.refreshAllCommand ?? (this.refreshAllCommand = new RelayCommand(this.RefreshAll));

@@ -89,7 +89,7 @@ namespace App.DragDrop
         {
             get
             {
-                return importRuleSetCommand ?? (importRuleSetCommand = new AsyncRelayCommand(ImportRuleSetAsync));
+                return importRuleSetCommand ?? (importRuleSetCommand = new AsyncRelayCommand(ImportRuleSetAsync, AsyncRelayCommandOptions.FlowExceptionsToTaskScheduler));
             }
         }
 
@@ -97,7 +97,7 @@ namespace App.DragDrop
         {
             get
             {
-                return exportRuleSetCommand ?? (exportRuleSetCommand = new AsyncRelayCommand(ExportRuleSetAsync));
+                return exportRuleSetCommand ?? (exportRuleSetCommand = new AsyncRelayCommand(ExportRuleSetAsync, AsyncRelayCommandOptions.FlowExceptionsToTaskScheduler));
             }
         }
 
