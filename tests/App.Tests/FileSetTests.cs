@@ -32,11 +32,23 @@ public class FileSetTests : IDisposable
         fileSet = NewFileSet();
     }
 
-    public void Dispose() => folder.Dispose();
+    private readonly List<FileSetViewModel> built = new List<FileSetViewModel>();
+
+    /// <summary>
+    /// The file sets stop listening for LayoutSaveMessage, so a later test's message cannot
+    /// write their settings file again once the folder is gone.
+    /// </summary>
+    public void Dispose()
+    {
+        built.ForEach(WeakReferenceMessenger.Default.UnregisterAll);
+        folder.Dispose();
+    }
 
     private FileSetViewModel NewFileSet()
     {
-        return new FileSetViewModel(clipboard, dialogs, new FileSetSerializer(), new RenameOptions(), messages, () => new FileSearchViewModel(), () => new FileItem(), new SettingsStore(Path.Combine(folder.Path, "settings.json")), shellMenu);
+        FileSetViewModel created = new FileSetViewModel(clipboard, dialogs, new FileSetSerializer(), new RenameOptions(), messages, () => new FileSearchViewModel(), () => new FileItem(), new SettingsStore(Path.Combine(folder.Path, "settings.json")), shellMenu);
+        built.Add(created);
+        return created;
     }
 
     private FileSearchViewModel AddGroup(string path)

@@ -3,13 +3,28 @@ using System.Linq;
 using System.Threading.Tasks;
 using App.DragDrop;
 using CommunityToolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Messaging;
 using Xunit;
 
-public class StartTests
+public class StartTests : System.IDisposable
 {
-    private static AppConfig Start(params string[] files)
+    private AppConfig? started;
+
+    /// <summary>
+    /// The file set of the started program would save its column layout into the user's own
+    /// settings file on a later LayoutSaveMessage, so it stops listening once the test is done.
+    /// </summary>
+    public void Dispose()
     {
-        AppConfig app = new ServiceLocator().PrimaryService;
+        if (started != null)
+        {
+            WeakReferenceMessenger.Default.UnregisterAll(started.FileSet);
+        }
+    }
+
+    private AppConfig Start(params string[] files)
+    {
+        AppConfig app = started = new ServiceLocator().PrimaryService;
         app.FileSet.HandleDroppedItemsCommand.Execute(files);
         app.RuleSet.NewRuleCommand.Execute(app.RuleSet.RuleChoices.Single());
         ((RenameRuleViewModel)app.RuleSet.Rules.Single()).TextValue = "new_";
