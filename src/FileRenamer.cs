@@ -362,9 +362,9 @@ internal sealed partial class FileRenamer : RenamerBase
                     NewName = fullName,
                     IsCopy = settings?.CopyFiles ?? false
                 };
-                // The returned task is not awaited, so a handler must set Abort or Cancel before
-                // its first await for the flag to be seen here.
-                ItemRenameRequested?.Invoke(request);
+                // The returned task is awaited, so a handler may await before it sets Abort or
+                // Cancel.
+                await (ItemRenameRequested?.Invoke(request) ?? Task.CompletedTask);
                 // Abort stops the whole batch through the cancellation path; Cancel skips just
                 // this item.
                 if (request.Abort)
@@ -395,10 +395,10 @@ internal sealed partial class FileRenamer : RenamerBase
                         bool isDirectory = Directory.Exists(sourcePath);
                         bool isFileDest = File.Exists(fullName);
                         bool isDirectoryDest = Directory.Exists(fullName);
-                        // True when case is ignored and the two file names differ only in letter
-                        // case. Such a target looks like it exists already, because it is the
-                        // source itself.
-                        bool caseOnlyChange = !Options.IsCaseSensitive && !string.Equals(Path.GetFileName(sourcePath), Path.GetFileName(fullName), StringComparison.Ordinal) && string.Equals(Path.GetFileName(sourcePath), Path.GetFileName(fullName), StringComparison.OrdinalIgnoreCase);
+                        // True when case is ignored and the two paths differ only in letter case.
+                        // Such a target looks like it exists already, because it is the source
+                        // itself.
+                        bool caseOnlyChange = !Options.IsCaseSensitive && !string.Equals(sourcePath, fullName, StringComparison.Ordinal) && string.Equals(sourcePath, fullName, StringComparison.OrdinalIgnoreCase);
                         // A case-only change skips the replace prompt, so the source is never
                         // deleted as if it were a separate target.
                         if ((isFileDest || isDirectoryDest) && !caseOnlyChange)
@@ -433,26 +433,25 @@ internal sealed partial class FileRenamer : RenamerBase
                                 // false here, so the loop ends and the next item starts.
                                 continue;
                             }
-                            // Existence is checked on the full path, but deletion uses the
-                            // unresolved target, which resolves against the working directory.
-                            if (isFileDest && File.Exists(target))
-                                File.Delete(target);
-                            else if (isDirectoryDest && Directory.Exists(target))
-                                Directory.Delete(target, true);
+                            // Existence and deletion both use the full path.
+                            if (isFileDest && File.Exists(fullName))
+                                File.Delete(fullName);
+                            else if (isDirectoryDest && Directory.Exists(fullName))
+                                Directory.Delete(fullName, true);
                         }
                         // A case-only change is always moved, even in copy mode, since copying a
                         // name onto itself would not change its case.
                         if ((settings?.CopyFiles ?? false) && !caseOnlyChange)
                         {
                             if (isDirectory)
-                                FileOperations.CopyDirectory(source, target, true, false, null);
+                                FileOperations.CopyDirectory(sourcePath, fullName, true, false, null);
                             else
-                                File.Copy(source, target, true);
+                                File.Copy(sourcePath, fullName, true);
                         }
                         else if (isDirectory)
-                            Directory.Move(source, target);
+                            Directory.Move(sourcePath, fullName);
                         else
-                            File.Move(source, target);
+                            File.Move(sourcePath, fullName);
                         ItemManipulated?.Invoke(this, new RenamedEventArgs
                         {
                             OldName = source,

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using App.DragDrop;
 using CommunityToolkit.Mvvm.Messaging;
@@ -17,6 +18,14 @@ public class DialogTests
             Opened.Add(url);
             throw new InvalidOperationException();
         }
+    }
+
+    /// <summary>Holds what is posted until the owning thread runs it, as a UI thread does.</summary>
+    private sealed class QueueContext : SynchronizationContext
+    {
+        public Queue<(SendOrPostCallback Callback, object? State)> Posted { get; } = new Queue<(SendOrPostCallback, object?)>();
+
+        public override void Post(SendOrPostCallback callback, object? state) => Posted.Enqueue((callback, state));
     }
 
     [Fact]
@@ -48,6 +57,28 @@ public class DialogTests
         WeakReferenceMessenger.Default.UnregisterAll(this);
 
         Assert.Equal(ResourceKeys.PrimaryKey, Assert.Single(closed).Identifier);
+    }
+
+    [Fact]
+    public void DialogButton_AwaitsAHandlerThatNeedsTheUiThreadWithoutBlockingIt()
+    {
+        List<DialogClosedMessage> closed = new List<DialogClosedMessage>();
+        WeakReferenceMessenger.Default.Register<DialogClosedMessage>(this, (recipient, message) => closed.Add(message));
+        Thread ui = new Thread(() =>
+        {
+            QueueContext context = new QueueContext();
+            SynchronizationContext.SetSynchronizationContext(context);
+            new DialogViewModel().OnButtonClickedCommand.Execute(new DialogButton { OnClicked = async () => { await Task.Yield(); return true; } });
+            while (context.Posted.TryDequeue(out (SendOrPostCallback Callback, object? State) post))
+                post.Callback(post.State);
+        }) { IsBackground = true };
+
+        ui.Start();
+        bool finished = ui.Join(TimeSpan.FromSeconds(10));
+        WeakReferenceMessenger.Default.UnregisterAll(this);
+
+        Assert.True(finished);
+        Assert.Single(closed);
     }
 
     [Fact]

@@ -97,6 +97,38 @@ public class RenamerTests
     }
 
     [Fact]
+    public async Task Rename_TakesARelativePathAgainstTheProgramsFolderAsThePreviewDoes()
+    {
+        using TempFolder folder = new TempFolder();
+        string relative = Path.GetRelativePath(Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule!.FileName)!, folder.File("a.txt", "A"));
+        FileRenamer renamer = Renamer();
+        Dictionary<string, string> names = await renamer.PreviewAsync(new List<string> { relative }, new List<SourceItem> { TextRule(PathPart.Name, "b") }, CancellationToken.None, null);
+
+        Dictionary<string, RenameResult> results = await renamer.RenameAsync(names, CancellationToken.None);
+
+        Assert.Equal(RenameStatus.Succeeded, results[relative].Status);
+        Assert.Equal("A", File.ReadAllText(Path.Combine(folder.Path, "b.txt")));
+    }
+
+    [Fact]
+    public async Task Rename_WaitsForTheRequestHandlerToSkipAnItem()
+    {
+        using TempFolder folder = new TempFolder();
+        string a = folder.File("a.txt");
+        FileRenamer renamer = Renamer();
+        renamer.ItemRenameRequested += async request =>
+        {
+            await Task.Delay(50);
+            request.Cancel = true;
+        };
+
+        Dictionary<string, RenameResult> results = await renamer.RenameAsync(new Dictionary<string, string> { [a] = a + ".new" }, CancellationToken.None);
+
+        Assert.Equal(RenameStatus.Skipped, results[a].Status);
+        Assert.True(File.Exists(a));
+    }
+
+    [Fact]
     public async Task Rename_InCopyModeCopiesFilesAndFolders()
     {
         using TempFolder folder = new TempFolder();

@@ -5,6 +5,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using System.Collections.ObjectModel;
+using System.Threading.Tasks;
 using System.Windows.Input;
 
 /// <summary>
@@ -64,17 +65,18 @@ internal sealed class DialogViewModel : ObservableObject, IMessageDialog
 	/// <summary>
 	/// Gets the command that is executed when a button is clicked.
 	/// </summary>
-	public ICommand OnButtonClickedCommand => onButtonClickedCommand ?? new RelayCommand<DialogButton?>(CloseIfConfirmed);
+	public ICommand OnButtonClickedCommand => onButtonClickedCommand ?? new AsyncRelayCommand<DialogButton?>(CloseIfConfirmed);
 	private ICommand? onButtonClickedCommand;
 
 	/// <summary>
 	/// Called when a button is clicked.
 	/// </summary>
-	protected void CloseIfConfirmed(DialogButton? button)
+	protected async Task CloseIfConfirmed(DialogButton? button)
 	{
 		// Only a handler whose task completes with true closes the dialog; a null button, a
-		// missing handler or a false result leaves it open. Result blocks until the task finishes.
-		if (button?.OnClicked?.Invoke().Result == true)
+		// missing handler or a false result leaves it open. The task is awaited, so the UI thread
+		// stays free while it runs.
+		if (await (button?.OnClicked?.Invoke() ?? Task.FromResult(false)))
 		{
 			if (Session is not null)
 			{

@@ -31,8 +31,9 @@ namespace App.DragDrop {
         private static void OnDragDropChanged(DependencyObject element, DependencyPropertyChangedEventArgs args) {
             // Check that the object is derived from the UI element type.
             if (element is UIElement uiElement) {
-                // Check that the new value exists.
-                if (args.NewValue != null) {
+                // Check that the new value exists and no command was set before, so a change from
+                // one command to another keeps the handlers attached once.
+                if (args.NewValue != null && args.OldValue == null) {
                     // Setup the other UI element handles for the attached UI element.
                     uiElement.PreviewDragOver += OnPreviewDragOver;
                     // DragOver and Drop are attached only while a non-null command is set. Without
@@ -42,8 +43,9 @@ namespace App.DragDrop {
                     // array for files, or a string for text, so it must accept both.
                     uiElement.Drop += OnDrop;
                 }
-                // Otherwise, remove UI element handles from the attached UI element.
-                else {
+                // Otherwise, if the command is cleared, remove UI element handles from the attached
+                // UI element.
+                else if (args.NewValue == null) {
                     // Setting the command back to null detaches all three handlers. Removing a
                     // handler that was never added has no effect, so clearing an unset value does
                     // no harm.
