@@ -198,9 +198,9 @@ internal sealed partial class FileRenamer : RenamerBase
                 }
                 FileProcessing?.Invoke(this, new FileStartingEventArgs { FilePath = entry.Key });
                 index++;
-                // The folder is taken from the input path resolved against the working directory,
-                // unlike the names above, which use the executable's folder.
-                string directory = Path.GetDirectoryName(Path.GetFullPath(entry.Key));
+                // The folder is taken from the input path resolved against the executable's folder,
+                // as the names above are.
+                string directory = Path.GetDirectoryName(Path.GetFullPath(Path.Combine(baseDirectory, entry.Key)));
                 // The first file seen in a folder gets DirectoryIndex 0, and each later file in
                 // that same folder gets one more. Three files in one folder get 0, 1 and 2.
                 if (!directoryCounts.ContainsKey(directory))

@@ -24,11 +24,14 @@ public class RenamerTests
 
     private static FileRenamer Renamer() => new FileRenamer(new RenameOptions(), new NameResolver());
 
+    /// <summary>The path of a file relative to the program's folder, which the renamer takes relative paths against.</summary>
+    private static string FromProgramFolder(string path) => Path.GetRelativePath(Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule!.FileName)!, path);
+
     [Fact]
     public async Task Preview_ChainsTextAndPerFolderSequenceRules()
     {
         using TempFolder folder = new TempFolder();
-        string a = folder.File("A/a.txt"), b = folder.File("A/b.txt"), c = folder.File("B/c.txt");
+        string a = folder.File("A/a.txt"), b = FromProgramFolder(folder.File("A/b.txt")), c = folder.File("B/c.txt");
         List<SourceItem> rules = new List<SourceItem>
         {
             Rule(rule => { rule.TextValue = "x_"; rule.SelectedStopLocation = typeof(BeginningLocation); }),
@@ -100,7 +103,7 @@ public class RenamerTests
     public async Task Rename_TakesARelativePathAgainstTheProgramsFolderAsThePreviewDoes()
     {
         using TempFolder folder = new TempFolder();
-        string relative = Path.GetRelativePath(Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule!.FileName)!, folder.File("a.txt", "A"));
+        string relative = FromProgramFolder(folder.File("a.txt", "A"));
         FileRenamer renamer = Renamer();
         Dictionary<string, string> names = await renamer.PreviewAsync(new List<string> { relative }, new List<SourceItem> { TextRule(PathPart.Name, "b") }, CancellationToken.None, null);
 
