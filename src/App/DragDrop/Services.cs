@@ -57,7 +57,7 @@ namespace App.DragDrop
 
     internal interface ISettingsService
     {
-        WindowState2 WindowState { get; set; }
+        SavedWindowState WindowState { get; set; }
 
         void RestoreWindowState();
 
@@ -71,14 +71,14 @@ namespace App.DragDrop
     {
         private const string WindowStateKey = "MainWindowState";
         private readonly SettingsStore store;
-        private WindowState2 windowState;
+        private SavedWindowState windowState;
 
         public SettingsService(SettingsStore store)
         {
             this.store = store;
         }
 
-        public WindowState2 WindowState
+        public SavedWindowState WindowState
         {
             get => windowState;
             set => SetProperty(ref windowState, value);
@@ -86,7 +86,7 @@ namespace App.DragDrop
 
         public void RestoreWindowState()
         {
-            WindowState = store.GetValue<WindowState2>(WindowStateKey);
+            WindowState = store.GetValue<SavedWindowState>(WindowStateKey);
         }
 
         public void Save()

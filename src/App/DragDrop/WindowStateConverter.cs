@@ -6,29 +6,29 @@ using System.Windows.Data;
 namespace App.DragDrop
 {
     /// <summary>
-    /// Maps WindowState2 to WPF's WindowState by matching names, and back again for two-way
+    /// Maps SavedWindowState to WPF's WindowState by matching names, and back again for two-way
     /// bindings.
     /// </summary>
     internal sealed class WindowStateConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture) {
-            if (value is WindowState2)
+            if (value is SavedWindowState)
             {
-                WindowState2 windowState = (WindowState2)value;
-                if (windowState == WindowState2.Maximized)
+                SavedWindowState windowState = (SavedWindowState)value;
+                if (windowState == SavedWindowState.Maximized)
                 {
                     return System.Windows.WindowState.Maximized;
                 }
-                if (windowState == WindowState2.Minimized)
+                if (windowState == SavedWindowState.Minimized)
                 {
                     return System.Windows.WindowState.Minimized;
                 }
-                if (windowState == WindowState2.Normal)
+                if (windowState == SavedWindowState.Normal)
                 {
                     return System.Windows.WindowState.Normal;
                 }
             }
-            // Other types and unmatched WindowState2 values give UnsetValue, so the binding uses
+            // Other types and unmatched SavedWindowState values give UnsetValue, so the binding uses
             // its fallback value.
             return DependencyProperty.UnsetValue;
         }
@@ -39,15 +39,15 @@ namespace App.DragDrop
                 System.Windows.WindowState state = (System.Windows.WindowState)value;
                 if (state == System.Windows.WindowState.Maximized)
                 {
-                    return WindowState2.Maximized;
+                    return SavedWindowState.Maximized;
                 }
                 if (state == System.Windows.WindowState.Minimized)
                 {
-                    return WindowState2.Minimized;
+                    return SavedWindowState.Minimized;
                 }
                 if (state == System.Windows.WindowState.Normal)
                 {
-                    return WindowState2.Normal;
+                    return SavedWindowState.Normal;
                 }
             }
             // Unmatched input gives null, not UnsetValue, so the binding still tries to write to

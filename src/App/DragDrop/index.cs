@@ -56,7 +56,7 @@ namespace App.DragDrop
         Modified,
         Accessed
     }
-    enum WindowState2
+    enum SavedWindowState
     {
         Normal,
         Maximized,

@@ -1,12 +1,12 @@
 using System;
 
-internal sealed class ProcessingException2 : Exception
+internal sealed class ProcessingException : Exception
 {
-  public ProcessingException2()
+  public ProcessingException()
   {
   }
 
-  public ProcessingException2(string message)
+  public ProcessingException(string message)
     : base(message)
   {
   }
@@ -14,7 +14,7 @@ internal sealed class ProcessingException2 : Exception
   /// <summary>
   /// Keeps the underlying failure reachable through InnerException when wrapping it.
   /// </summary>
-  public ProcessingException2(string message, Exception innerException)
+  public ProcessingException(string message, Exception innerException)
     : base(message, innerException)
   {
   }
