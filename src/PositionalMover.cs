@@ -15,7 +15,7 @@ internal sealed class PositionalMover<TOwner, TItem>
         Map = map ?? throw new ArgumentNullException(StringDecoder.Decode(-1537768886));
     }
 
-    public void PromoteItem(TOwner owner, TItem item)
+    public void MoveItemToTop(TOwner owner, TItem item)
     {
         if (owner == null)
         {
@@ -27,10 +27,10 @@ internal sealed class PositionalMover<TOwner, TItem>
             throw new ArgumentNullException(StringDecoder.Decode(-1537768864));
         }
 
-        PromoteItems(owner, new List<TItem> { item });
+        MoveItemsToTop(owner, new List<TItem> { item });
     }
 
-    public void PromoteItems(TOwner owner, IEnumerable<TItem> items)
+    public void MoveItemsToTop(TOwner owner, IEnumerable<TItem> items)
     {
         if (owner == null)
         {
@@ -69,7 +69,7 @@ internal sealed class PositionalMover<TOwner, TItem>
         }
     }
 
-    public void ShiftItem(TOwner owner, TItem item)
+    public void MoveItemUp(TOwner owner, TItem item)
     {
         if (owner == null)
         {
@@ -81,10 +81,10 @@ internal sealed class PositionalMover<TOwner, TItem>
             throw new ArgumentNullException(StringDecoder.Decode(-1537765964));
         }
 
-        ShiftItems(owner, new List<TItem> { item });
+        MoveItemsUp(owner, new List<TItem> { item });
     }
 
-    public void ShiftItems(TOwner owner, IEnumerable<TItem> items)
+    public void MoveItemsUp(TOwner owner, IEnumerable<TItem> items)
     {
         if (owner == null)
         {
@@ -120,7 +120,7 @@ internal sealed class PositionalMover<TOwner, TItem>
         }
     }
 
-    public void DemoteItem(TOwner owner, TItem item)
+    public void MoveItemDown(TOwner owner, TItem item)
     {
         if (owner == null)
         {
@@ -132,10 +132,10 @@ internal sealed class PositionalMover<TOwner, TItem>
             throw new ArgumentNullException(StringDecoder.Decode(-1537765928));
         }
 
-        DemoteItems(owner, new List<TItem> { item });
+        MoveItemsDown(owner, new List<TItem> { item });
     }
 
-    public void DemoteItems(TOwner owner, IEnumerable<TItem> items)
+    public void MoveItemsDown(TOwner owner, IEnumerable<TItem> items)
     {
         if (owner == null)
         {
@@ -173,7 +173,7 @@ internal sealed class PositionalMover<TOwner, TItem>
         }
     }
 
-    public void PullItem(TOwner owner, TItem item)
+    public void MoveItemToBottom(TOwner owner, TItem item)
     {
         if (owner == null)
         {
@@ -185,10 +185,10 @@ internal sealed class PositionalMover<TOwner, TItem>
             throw new ArgumentNullException(StringDecoder.Decode(-1537765908));
         }
 
-        PullItems(owner, new List<TItem> { item });
+        MoveItemsToBottom(owner, new List<TItem> { item });
     }
 
-    public void PullItems(TOwner owner, IEnumerable<TItem> items)
+    public void MoveItemsToBottom(TOwner owner, IEnumerable<TItem> items)
     {
         if (owner == null)
         {

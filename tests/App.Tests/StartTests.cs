@@ -24,7 +24,7 @@ public class StartTests : System.IDisposable
 
     private AppConfig Start(params string[] files)
     {
-        AppConfig app = started = new ServiceLocator().PrimaryService;
+        AppConfig app = started = new ServiceLocator().MainViewModel;
         app.FileSet.HandleDroppedItemsCommand.Execute(files);
         app.RuleSet.NewRuleCommand.Execute(app.RuleSet.RuleChoices.Single());
         ((RenameRuleViewModel)app.RuleSet.Rules.Single()).TextValue = "new_";

@@ -21,7 +21,7 @@ public sealed partial class MainApplication : Application
 		// Initialize the window if needed.
 		if (isActivated == false && Resources[nameof(ServiceLocator)] is ServiceLocator serviceLocator)
 		{
-			serviceLocator.ResolveBonService()?.RestoreWindowState();
+			serviceLocator.ResolveSettingsService()?.RestoreWindowState();
 		}
 		// Set even when the locator resource is absent, so the call runs at most once, on the
 		// first activation, and is never retried.

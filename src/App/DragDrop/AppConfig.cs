@@ -89,7 +89,7 @@ namespace App.DragDrop
             {
                 foreach (KeyValuePair<string, string> name in names)
                 {
-                    FileSet.SetFilterTextForPath(name.Key, name.Value);
+                    FileSet.SetNewPathForPath(name.Key, name.Value);
                 }
             }
             return names;

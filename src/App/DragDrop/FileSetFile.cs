@@ -53,14 +53,14 @@ namespace App.DragDrop
         public void SetFilterKind(PatternSyntax value) => filterKind = value;
     }
 
-    internal interface IFileEnumerator
+    internal interface IFileSetSerializer
     {
         Task<List<SerializedEntry>> LoadAsync(TextReader reader);
 
         Task SaveAsync(List<SerializedEntry> items, TextWriter writer);
     }
 
-    internal sealed class FileSetSerializer : JsonListSerializer<SerializedEntry>, IFileEnumerator
+    internal sealed class FileSetSerializer : JsonListSerializer<SerializedEntry>, IFileSetSerializer
     {
     }
 }

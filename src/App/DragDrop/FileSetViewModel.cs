@@ -23,7 +23,7 @@ namespace App.DragDrop
 
         protected readonly ClipboardService ClipboardService;
         protected readonly FileDialogService FileDialogService;
-        protected readonly IFileEnumerator FileSetSerializer;
+        protected readonly IFileSetSerializer FileSetSerializer;
         protected readonly RenameOptions PathOptions;
         protected readonly SettingsStore SettingsStore;
         protected readonly IMessageService DialogService;
@@ -62,7 +62,7 @@ namespace App.DragDrop
         /// paste, drop and import path need their services or factories. A null shellMenuService
         /// only disables the shell menu.
         /// </summary>
-        public FileSetViewModel(ClipboardService clipboardService, FileDialogService fileDialogService, IFileEnumerator fileSetSerializer, RenameOptions pathOptions, IMessageService dialogService, Func<FileSearchViewModel> createFolder, Func<FileItem> createFile, SettingsStore settingsStore = null, ShellMenuService shellMenuService = null)
+        public FileSetViewModel(ClipboardService clipboardService, FileDialogService fileDialogService, IFileSetSerializer fileSetSerializer, RenameOptions pathOptions, IMessageService dialogService, Func<FileSearchViewModel> createFolder, Func<FileItem> createFile, SettingsStore settingsStore = null, ShellMenuService shellMenuService = null)
         {
             this.ClipboardService = clipboardService;
             this.FileDialogService = fileDialogService ?? throw new ArgumentNullException();
@@ -795,7 +795,7 @@ namespace App.DragDrop
         /// <summary>
         /// This sets NewFullPath on every item matching path, including children of folder groups.
         /// </summary>
-        public void SetFilterTextForPath(string path, string newFullPath)
+        public void SetNewPathForPath(string path, string newFullPath)
         {
             this.FindItemsByPath(path).ForEach(foundItem => foundItem.NewFullPath = newFullPath);
         }
@@ -1284,7 +1284,7 @@ namespace App.DragDrop
                 // A new mover is built per call and is given the snapshot, so selection changes
                 // raised by the move cannot alter the list it works through.
                 var mover = new PositionalMover<ObservableCollection<TreeNodeBase>, TreeNodeBase>(new CollectionMoveStrategy<ObservableCollection<TreeNodeBase>, TreeNodeBase>());
-                mover.DemoteItems(this.Items, orderedSelection);
+                mover.MoveItemsDown(this.Items, orderedSelection);
             }
         }
 
@@ -1299,7 +1299,7 @@ namespace App.DragDrop
                 // Use a copy list because the selection order is always wrong.
                 var orderedSelection = new List<TreeNodeBase>(this.SelectedItems);
                 var mover = new PositionalMover<ObservableCollection<TreeNodeBase>, TreeNodeBase>(new CollectionMoveStrategy<ObservableCollection<TreeNodeBase>, TreeNodeBase>());
-                mover.PullItems(this.Items, orderedSelection);
+                mover.MoveItemsToBottom(this.Items, orderedSelection);
             }
         }
 
@@ -1314,7 +1314,7 @@ namespace App.DragDrop
                 // Use a copy list because the selection order is always wrong.
                 var orderedSelection = new List<TreeNodeBase>(this.SelectedItems);
                 var mover = new PositionalMover<ObservableCollection<TreeNodeBase>, TreeNodeBase>(new CollectionMoveStrategy<ObservableCollection<TreeNodeBase>, TreeNodeBase>());
-                mover.PromoteItems(this.Items, orderedSelection);
+                mover.MoveItemsToTop(this.Items, orderedSelection);
             }
         }
 
@@ -1329,7 +1329,7 @@ namespace App.DragDrop
                 // Use a copy list because the selection order is always wrong.
                 var orderedSelection = new List<TreeNodeBase>(this.SelectedItems);
                 var mover = new PositionalMover<ObservableCollection<TreeNodeBase>, TreeNodeBase>(new CollectionMoveStrategy<ObservableCollection<TreeNodeBase>, TreeNodeBase>());
-                mover.ShiftItems(this.Items, orderedSelection);
+                mover.MoveItemsUp(this.Items, orderedSelection);
             }
         }
 

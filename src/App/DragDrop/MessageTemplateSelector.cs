@@ -21,20 +21,20 @@ internal sealed class MessageTemplateSelector : DataTemplateSelector
 	/// <summary>
 	/// Gets or sets the template used for file search items.
 	/// </summary>
-	public DataTemplate CarTemplate
+	public DataTemplate FileSearchTemplate
 	{
-		get => carTemplate;
-		set => carTemplate = value;
+		get => fileSearchTemplate;
+		set => fileSearchTemplate = value;
 	}
-	private DataTemplate? carTemplate;
+	private DataTemplate? fileSearchTemplate;
 
 	/// <inheritdoc/>
 	public override DataTemplate? SelectTemplate(object item, DependencyObject container)
 	{
-		// FileSearchViewModel items get CarTemplate; null and every other item get
+		// FileSearchViewModel items get FileSearchTemplate; null and every other item get
 		// DefaultTemplate. An unset template returns null to WPF.
 		if (item is not null && item is FileSearchViewModel)
-			return CarTemplate;
+			return FileSearchTemplate;
 		return DefaultTemplate;
 	}
 }

@@ -317,7 +317,7 @@ namespace App.DragDrop
             if (a != null)
             {
                 var mover = new PositionalMover<ObservableCollection<IRenameItem>, IRenameItem>(new CollectionMoveStrategy<ObservableCollection<IRenameItem>, IRenameItem>());
-                mover.DemoteItem(Rules, a);
+                mover.MoveItemDown(Rules, a);
             }
         }
 
@@ -326,7 +326,7 @@ namespace App.DragDrop
             if (a != null)
             {
                 var mover = new PositionalMover<ObservableCollection<IRenameItem>, IRenameItem>(new CollectionMoveStrategy<ObservableCollection<IRenameItem>, IRenameItem>());
-                mover.PullItem(Rules, a);
+                mover.MoveItemToBottom(Rules, a);
             }
         }
 
@@ -335,7 +335,7 @@ namespace App.DragDrop
             if (a != null)
             {
                 var mover = new PositionalMover<ObservableCollection<IRenameItem>, IRenameItem>(new CollectionMoveStrategy<ObservableCollection<IRenameItem>, IRenameItem>());
-                mover.PromoteItem(Rules, a);
+                mover.MoveItemToTop(Rules, a);
             }
         }
 
@@ -344,7 +344,7 @@ namespace App.DragDrop
             if (a != null)
             {
                 var mover = new PositionalMover<ObservableCollection<IRenameItem>, IRenameItem>(new CollectionMoveStrategy<ObservableCollection<IRenameItem>, IRenameItem>());
-                mover.ShiftItem(Rules, a);
+                mover.MoveItemUp(Rules, a);
             }
         }
 

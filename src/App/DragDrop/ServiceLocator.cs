@@ -25,7 +25,7 @@ namespace App.DragDrop
             services.AddSingleton<ShellMenuService>();
             services.AddSingleton<IMessageService, MessageService>();
             services.AddSingleton<IExternalLinkService, ExternalLinkService>();
-            services.AddSingleton<IFileEnumerator, FileSetSerializer>();
+            services.AddSingleton<IFileSetSerializer, FileSetSerializer>();
             services.AddSingleton<IRuleSetSerializer, RuleSetSerializer>();
             services.AddSingleton<IRuleFactory, RuleFactory>();
             services.AddSingleton<RenameOptions>();
@@ -53,13 +53,13 @@ namespace App.DragDrop
             container = value;
         }
 
-        public AppConfig PrimaryService => GetContainer().Resolve<AppConfig>();
+        public AppConfig MainViewModel => GetContainer().Resolve<AppConfig>();
 
-        public LicenseViewModel SecondaryService => GetContainer().Resolve<LicenseViewModel>();
+        public LicenseViewModel LicenseViewModel => GetContainer().Resolve<LicenseViewModel>();
 
-        public ThemeProvider TertiaryService => GetContainer().Resolve<ThemeProvider>();
+        public ThemeProvider ThemeProvider => GetContainer().Resolve<ThemeProvider>();
 
-        public ISettingsService ResolveBonService() {
+        public ISettingsService ResolveSettingsService() {
             return GetContainer().Resolve<ISettingsService>();
         }
 
