@@ -123,10 +123,9 @@ namespace App.DragDrop
 
         public List<SourceItem> GetRuleModels()
         {
-            var c = Rules;
             // Returns an empty list, never null, when Rules is null. The result is a new list, so
             // changing it does not touch Rules.
-            return c?.Select<IRenameItem, SourceItem>(rule => rule.ToModel()).ToList() ?? new List<SourceItem>();
+            return Rules?.Select(rule => rule.ToModel()).ToList() ?? new List<SourceItem>();
         }
 
         public void ClearRules()
@@ -174,20 +173,20 @@ namespace App.DragDrop
             }
         }
 
-        private void AddNewRule(NamedProviderBase b)
+        private void AddNewRule(NamedProviderBase provider)
         {
             // A null result from the factory adds nothing. A new rule is added already expanded.
-            var d = ruleFactory.CreateRule(b);
-            if (d != null)
+            var rule = ruleFactory.CreateRule(provider);
+            if (rule != null)
             {
-                d.IsExpanded = true;
-                Rules.Add(d);
+                rule.IsExpanded = true;
+                Rules.Add(rule);
             }
         }
 
         private async Task ImportRuleSetAsync()
         {
-            var b = fileDialogs.OpenFiles(null, null, null, new List<FileFilter>
+            var paths = fileDialogs.OpenFiles(null, null, null, new List<FileFilter>
             {
                 new FileFilter(StringDecoder.Decode(-1537756362), new string[1]
                 {
@@ -199,34 +198,34 @@ namespace App.DragDrop
             }, null, false);
             // Only a single selected path goes on. A null, empty or multiple selection ends the
             // import with Rules unchanged.
-            if (b?.Count != 1)
+            if (paths?.Count != 1)
             {
                 return;
             }
-            List<SourceItem> list;
+            List<SourceItem> models;
             // The reader is disposed before any rule is built. Errors opening or reading the file
             // are not caught here, and Rules stays unchanged.
-            using (var sR = File.OpenText(b[0]))
+            using (var reader = File.OpenText(paths[0]))
             {
-                list = await ruleSetSerializer.LoadAsync(sR);
+                models = await ruleSetSerializer.LoadAsync(reader);
             }
             // Rules are built into a separate list and appended only at the end. Existing rules
             // are kept, and imported ones go after them.
-            List<IRenameItem> list2 = new List<IRenameItem>();
-            if (list?.Count > 0)
+            List<IRenameItem> imported = new List<IRenameItem>();
+            if (models?.Count > 0)
             {
                 // If building a rule throws, a warning is shown and the rules built before it are
                 // still added. The remaining items are dropped.
                 try
                 {
-                    foreach (var item in list)
+                    foreach (var item in models)
                     {
                         // Items for which the factory returns null are skipped without notice.
-                        var b2 = ruleFactory.CreateRule(item.Provider);
-                        if (b2 != null)
+                        var rule = ruleFactory.CreateRule(item.Provider);
+                        if (rule != null)
                         {
-                            b2.LoadModel(item);
-                            list2.Add(b2);
+                            rule.LoadModel(item);
+                            imported.Add(rule);
                         }
                     }
                 }
@@ -243,13 +242,13 @@ namespace App.DragDrop
                     }
                 }
                 // Nothing is added when the file held no items or the serializer returned null.
-                list2.ForEach(AddRule);
+                imported.ForEach(AddRule);
             }
         }
 
-        private void AddRule(IRenameItem b)
+        private void AddRule(IRenameItem rule)
         {
-            Rules.Add(b);
+            Rules.Add(rule);
         }
 
         /// <summary>
@@ -260,7 +259,7 @@ namespace App.DragDrop
         {
             try
             {
-                var b = fileDialogs.SaveFile(null, null, null, new List<FileFilter>
+                var path = fileDialogs.SaveFile(null, null, null, new List<FileFilter>
                 {
                     new FileFilter(StringDecoder.Decode(-1537756362), new string[1]
                     {
@@ -271,17 +270,17 @@ namespace App.DragDrop
                     })
                 }, null, null);
                 // A null path ends the export with nothing written and no notification sent.
-                if (b != null)
+                if (path != null)
                 {
-                    var c = new StringBuilder();
+                    var text = new StringBuilder();
                     // Serializing to memory first means the file is written only after
                     // serialization succeeded. A serializer failure leaves any existing file
                     // untouched.
-                    using (var writer = new StringWriter(c))
+                    using (var writer = new StringWriter(text))
                     {
                         await ruleSetSerializer.SaveAsync(GetRuleModels(), writer);
                     }
-                    await File.WriteAllTextAsync(b, c.ToString());
+                    await File.WriteAllTextAsync(path, text.ToString());
                     // The notification goes out only after the file was written. The
                     // weak-reference messenger does not keep its recipients alive.
                     var message = new NotificationMessage
@@ -310,60 +309,51 @@ namespace App.DragDrop
             ClearRules();
         }
 
-        private void MoveDown(IRenameItem a)
+        private void MoveDown(IRenameItem rule)
         {
             // A null item is ignored. Each move builds a fresh mover, so nothing carries over
             // between moves.
-            if (a != null)
+            if (rule != null)
             {
                 var mover = new PositionalMover<ObservableCollection<IRenameItem>, IRenameItem>(new CollectionMoveStrategy<ObservableCollection<IRenameItem>, IRenameItem>());
-                mover.MoveItemDown(Rules, a);
+                mover.MoveItemDown(Rules, rule);
             }
         }
 
-        private void MoveToBottom(IRenameItem a)
+        private void MoveToBottom(IRenameItem rule)
         {
-            if (a != null)
+            if (rule != null)
             {
                 var mover = new PositionalMover<ObservableCollection<IRenameItem>, IRenameItem>(new CollectionMoveStrategy<ObservableCollection<IRenameItem>, IRenameItem>());
-                mover.MoveItemToBottom(Rules, a);
+                mover.MoveItemToBottom(Rules, rule);
             }
         }
 
-        private void MoveToTop(IRenameItem a)
+        private void MoveToTop(IRenameItem rule)
         {
-            if (a != null)
+            if (rule != null)
             {
                 var mover = new PositionalMover<ObservableCollection<IRenameItem>, IRenameItem>(new CollectionMoveStrategy<ObservableCollection<IRenameItem>, IRenameItem>());
-                mover.MoveItemToTop(Rules, a);
+                mover.MoveItemToTop(Rules, rule);
             }
         }
 
-        private void MoveUp(IRenameItem a)
+        private void MoveUp(IRenameItem rule)
         {
-            if (a != null)
+            if (rule != null)
             {
                 var mover = new PositionalMover<ObservableCollection<IRenameItem>, IRenameItem>(new CollectionMoveStrategy<ObservableCollection<IRenameItem>, IRenameItem>());
-                mover.MoveItemUp(Rules, a);
+                mover.MoveItemUp(Rules, rule);
             }
         }
 
-        private void RemoveRule(IRenameItem a)
+        private void RemoveRule(IRenameItem rule)
         {
             // A null item, or one not in Rules, leaves the collection unchanged.
-            if (a != null && Rules.Contains(a))
+            if (rule != null && Rules.Contains(rule))
             {
-                Rules.Remove(a);
+                Rules.Remove(rule);
             }
-        }
-
-        [Serializable]
-        private sealed partial class DelegateCache
-        {
-            /// <summary>
-            /// One shared instance.
-            /// </summary>
-            public static readonly DelegateCache Instance = new DelegateCache();
         }
     }
 }
