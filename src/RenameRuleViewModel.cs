@@ -118,7 +118,7 @@ internal sealed partial class RenameRuleViewModel : ObservableObject, IRenameIte
         {
             // Built on first read and cached, so every later read returns the same command
             // instance.
-            return enableRuleCommand ?? (enableRuleCommand = new RelayCommand(new Action(EnableRule)));
+            return enableRuleCommand ?? (enableRuleCommand = new RelayCommand(EnableRule));
         }
     }
 
@@ -126,7 +126,7 @@ internal sealed partial class RenameRuleViewModel : ObservableObject, IRenameIte
     {
         get
         {
-            return disableRuleCommand ?? (disableRuleCommand = new RelayCommand(new Action(DisableRule)));
+            return disableRuleCommand ?? (disableRuleCommand = new RelayCommand(DisableRule));
         }
     }
 

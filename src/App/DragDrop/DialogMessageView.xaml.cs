@@ -49,9 +49,9 @@ public sealed partial class NotificationHost : UserControl
 			{
 				try
 				{
-					message.Result = await DialogHost.Show(message.Content, message.Identifier, (openedEventHandler, eventArgs) => { if (message.Content is IMessageDialog dialog) dialog.Session = eventArgs.Session; }, (closingEventHandler, eventArgs) => { }).ConfigureAwait(true);
+					message.Result = await DialogHost.Show(message.Content, message.Identifier, (sender, eventArgs) => { if (message.Content is IMessageDialog dialog) dialog.Session = eventArgs.Session; }, (sender, eventArgs) => { }).ConfigureAwait(true);
 				}
-				catch(Exception _)
+				catch(Exception)
 				{
 					// Any failure from Show yields a null result instead of escaping the handler.
 					message.Result = null;
@@ -69,7 +69,7 @@ public sealed partial class NotificationHost : UserControl
 					// A failure to close is ignored.
 					DialogHost.Close(ResourceKeys.SecondaryKey, message.Result);
 				}
-				catch(Exception _) { }
+				catch(Exception) { }
 			}
 		});
 	}

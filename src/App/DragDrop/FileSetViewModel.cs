@@ -691,7 +691,7 @@ namespace App.DragDrop
                         // "C:\A.txt" and "c:\a.txt" are therefore both kept, unlike
                         // FindItemsByPath, which honours PathOptions. Each check scans the whole
                         // result, so the cost grows with the square of the count.
-                        if (result.Where(item => item.FullPath == nextItem.FullPath).Select(item => (FileItem)item).Any())
+                        if (result.Any(item => item.FullPath == nextItem.FullPath))
                         {
                             continue;
                         }

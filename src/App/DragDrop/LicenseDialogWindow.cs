@@ -52,9 +52,7 @@ public sealed partial class LicenseDialogWindow : MetroWindow, IComponentConnect
 			}
 			try
 			{
-				ShowDialogMessage pending = context.Message;
-				object result = await DialogHost.Show(context.Message.Content, context.Message.Identifier, new DialogOpenedEventHandler(context.OnDialogOpened), new DialogClosingEventHandler(context.OnDialogClosing));
-				pending.Result = result;
+				context.Message.Result = await DialogHost.Show(context.Message.Content, context.Message.Identifier, context.OnDialogOpened, context.OnDialogClosing);
 			}
 			catch (Exception)
 			{

@@ -14,20 +14,19 @@ internal sealed class SelectedItemsConverter : IValueConverter
     public object? Convert(object value, Type targetType, object parameter, CultureInfo culture)
 	{
 		// Handle DataGrid case.
-		if (value is DataGrid)
+		if (value is DataGrid dataGrid)
 		{
 			// Returns the grid's own SelectedItems collection, not a copy.
-			return (value as DataGrid).SelectedItems;
+			return dataGrid.SelectedItems;
 		}
 		// Handle SelectionChangedEventArgs as well.
-		if (value is SelectionChangedEventArgs)
+		if (value is SelectionChangedEventArgs eventArgs)
 		{
-			SelectionChangedEventArgs eventArgs = (SelectionChangedEventArgs) value;
 			// SelectionChanged bubbles, so a ComboBox inside a cell raises it with the ComboBox as
 			// OriginalSource; that case yields null.
-			if (eventArgs.OriginalSource is DataGrid)
+			if (eventArgs.OriginalSource is DataGrid sourceGrid)
 			{
-				return (eventArgs.OriginalSource as DataGrid).SelectedItems;
+				return sourceGrid.SelectedItems;
 			}
 		}
 

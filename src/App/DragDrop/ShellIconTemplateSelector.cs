@@ -16,10 +16,9 @@ namespace App.DragDrop
         {
             // Null items, other item types and nodes without a ShellIcon all fall through to
             // DefaultTemplate.
-            if(item != null && item is TreeNodeBase file)
+            if(item is TreeNodeBase file)
             {
-                TreeNodeBase fileRename = item as TreeNodeBase;
-                if (fileRename.ShellIcon != null)
+                if (file.ShellIcon != null)
                 {
                     return ShellTemplate;
                 }

@@ -12,9 +12,8 @@ namespace App.DragDrop
     internal sealed class WindowStateConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture) {
-            if (value is SavedWindowState)
+            if (value is SavedWindowState windowState)
             {
-                SavedWindowState windowState = (SavedWindowState)value;
                 if (windowState == SavedWindowState.Maximized)
                 {
                     return System.Windows.WindowState.Maximized;
@@ -34,9 +33,8 @@ namespace App.DragDrop
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) {
-            if (value is System.Windows.WindowState)
+            if (value is System.Windows.WindowState state)
             {
-                System.Windows.WindowState state = (System.Windows.WindowState)value;
                 if (state == System.Windows.WindowState.Maximized)
                 {
                     return SavedWindowState.Maximized;
